@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+
+namespace CT868BLEManagementTool
+{
+    /// <summary>
+    /// Firmware table for one device model: each generation pairs a newest version string with
+    /// images split into non-empty lines.
+    /// </summary>
+    class FirmwareCT868G2
+    {
+        /// <summary>
+        /// Stays null in this class; readers must allow for null.
+        /// </summary>
+        public static byte[] BOOTLOADER_KEY = null;
+        /// <summary>
+        /// Keep each version string in step with the images in the matching _latest_data list.
+        /// </summary>
+        public static string CT868G2_V150_latest_version = "5.1.41";
+        public static string CT868G2_V140_latest_version = "4.1.41";
+        public static string CT868G2_V130_latest_version = "3.6.7";
+        public static string CT868G2_V120_latest_version = "3.5.5";
+        public static string CT868G2_V110_latest_version = "3.4.20";
+        public static string CT868G2_V105_latest_version = "3.3.5";
+        /// <summary>
+        /// Splitting on Environment.NewLine with RemoveEmptyEntries gives one string per non-empty
+        /// line of the resource.
+        /// </summary>
+        public static List<string[]> CT868G2_V130_latest_data = new List<string[]> { Properties.Resources.CT868G2_HW1_3x_BL1_3_0_SW3_6_7.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries) };
+        public static List<string[]> CT868G2_V120_latest_data = new List<string[]> { Properties.Resources.CT868G2_HW1_1x_BL1_2_0_SW3_5_5.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries) };
+        public static List<string[]> CT868G2_V110_latest_data = new List<string[]> { Properties.Resources.CT868G2_V1_1_0_V3_4_20.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries) };
+        public static List<string[]> CT868G2_V105_latest_data = new List<string[]> { Properties.Resources.CT868G2_HW1_1_1_BL1_0_5_SW3_3_5.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries) };
+        /// <summary>
+        /// This list holds three images in a fixed order; selection by index depends on that order.
+        /// </summary>
+        public static List<string[]> CT868G2_V150_latest_data = new List<string[]> { Properties.Resources.CT868G2_CY8C4127LQI_BL473_HW1_6x_BL1_5_0.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries),
+                                                                                       Properties.Resources.CT868G2_CY8C4127LQI_BL483_HW1_6x_BL1_5_0.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries),
+                                                                                       Properties.Resources.CT868G2_CY8C4247LQI_BL473_HW1_6x_BL1_5_0.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries), };
+        public static List<string[]> CT868G2_V140_latest_data = new List<string[]> { Properties.Resources.CT868G2_CY8C4127LQI_BL473_HW1_5x_BL1_4_0.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries),
+                                                                                       Properties.Resources.CT868G2_CY8C4127LQI_BL483_HW1_5x_BL1_4_0.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries),
+                                                                                       Properties.Resources.CT868G2_CY8C4247LQI_BL473_HW1_5x_BL1_4_0.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries), };
+
+        /// <summary>
+        /// Empty constructor; all members are static.
+        /// </summary>
+        public FirmwareCT868G2()
+        {
+        }
+    }
+}
