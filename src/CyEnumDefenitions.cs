@@ -73,45 +73,46 @@ namespace CT868BLEManagementTool
         //CT_BEACON consts
         public static List<string> CTBEACON_MODEL_NAME = new List<string>() { "CT301BEACON" };
         /// <summary>
-        /// Each row here holds a single entry, so this table has one column where the CT868BLE and
-        /// CTDLOCAT tables have three. Code that walks it by both dimensions sees a different shape
-        /// for each model.
+        /// One row holding every entry, walked by ReadCustomInfo until the entry whose storage is 0.
+        /// Row 0 is the row GetBleHandlerTableIndex selects for this model.
         /// </summary>
         public static readonly CTxxxxxx_DATA_HANDLE_STRUCT[,] CTBEACON_DATA_ARRAY = {
 
             //CT_BEACON data Array
             //Description      //Length        //Storage Info
-           {new CTxxxxxx_DATA_HANDLE_STRUCT("HW Version", 5, 0x4010, null)},
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("FW Version A", 5, 0x4011, null)},
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("FW Version B", 5, 0x4012, null)},
+           {new CTxxxxxx_DATA_HANDLE_STRUCT("HW Version", 5, 0x4010, null),
+            new CTxxxxxx_DATA_HANDLE_STRUCT("FW Version A", 5, 0x4011, null),
+            new CTxxxxxx_DATA_HANDLE_STRUCT("FW Version B", 5, 0x4012, null),
             //-----------------------------------------------------------------------------------------------
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("Model Name Length", 6, 0x4000, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("Model Name Length", 6, 0x4000, null),
             //-----------------------------------------------------------------------------------------------
-           {new CTxxxxxx_DATA_HANDLE_STRUCT("BT MAC ADD", 6, 0x05ec, null)},
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("BT MAC ADD MSB", 3, 0x05ed, null)},
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("HW VERSION", 4, 0x1600, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("BT MAC ADD", 6, 0x05ec, null),
+            new CTxxxxxx_DATA_HANDLE_STRUCT("BT MAC ADD MSB", 3, 0x05ed, null),
+            new CTxxxxxx_DATA_HANDLE_STRUCT("HW VERSION", 4, 0x1600, null),
             //-----------------------------------------------------------------------------------------------
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("Model Name", 6, 0x4A00, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("Model Name", 6, 0x4A00, null),
             
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("Lock Status", 6, 0x401E, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("Lock Status", 6, 0x401E, null),
 
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("Tx Power Level", 6, 0x4016, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("Tx Power Level", 6, 0x4016, null),
 
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("Advertisement Interval", 6, 0x401C, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("Advertisement Interval", 6, 0x401C, null),
 
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("iBeacon Transmit Power", 6, 0x4032, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("iBeacon Transmit Power", 6, 0x4032, null),
 
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("Beacon Major", 6, 0x4C00, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("Beacon Major", 6, 0x4C00, null),
 
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("Beacon Minor", 6, 0x4C10, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("Beacon Minor", 6, 0x4C10, null),
 
-            {new CTxxxxxx_DATA_HANDLE_STRUCT("Beacon UUID", 6, 0x4C20, null)},
+            new CTxxxxxx_DATA_HANDLE_STRUCT("Beacon UUID", 6, 0x4C20, null),
 
-           {new CTxxxxxx_DATA_HANDLE_STRUCT("Accelerometer Sensitivity Mode", 6, 0x4DE0, null)},
+           new CTxxxxxx_DATA_HANDLE_STRUCT("Accelerometer Sensitivity Mode", 6, 0x4DE0, null),
 
-           {new CTxxxxxx_DATA_HANDLE_STRUCT("Sleep Movement Detect Timeout", 6, 0x4DF0, null)},
+           new CTxxxxxx_DATA_HANDLE_STRUCT("Sleep Movement Detect Timeout", 6, 0x4DF0, null),
 
-           {new CTxxxxxx_DATA_HANDLE_STRUCT("Sensor Power Mode", 6, 0x40C0, null)},
+           new CTxxxxxx_DATA_HANDLE_STRUCT("Sensor Power Mode", 6, 0x40C0, null),
+
+           new CTxxxxxx_DATA_HANDLE_STRUCT("End of table", 0, 0x0000, null)},
         };
 
         //CT_DOS consts
