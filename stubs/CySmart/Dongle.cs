@@ -46,6 +46,7 @@ namespace CySmart.DongleCommunicator.API
         private CyBleMgrCallback m_ManagerCallback;
         private CyBleScanCallback m_ScanCallback;
         private bool m_Scanning;
+        private int m_Scan;
         private Link m_Link;
 
         public ICyBleMgr BleMgr { get { return this; } }
@@ -71,13 +72,14 @@ namespace CySmart.DongleCommunicator.API
                 }
                 m_Scanning = true;
                 m_ScanCallback = callback;
+                int scan = ++m_Scan;
+                new Thread(() => Scan(scan)) { IsBackground = true }.Start();
             }
-            new Thread(Scan) { IsBackground = true }.Start();
             return CyApiErr.OK;
         }
 
         /// <summary>Reports the scan as going, then every peer not connected advertises a few times a second.</summary>
-        private void Scan()
+        private void Scan(int scan)
         {
             Thread.Sleep(ANSWER_DELAY);
             m_ScanCallback.OnScanStatusChanged(CyScanStatus.CY_SCAN_ON_GOING);
@@ -87,7 +89,7 @@ namespace CySmart.DongleCommunicator.API
                 {
                     lock (m_Gate)
                     {
-                        if (!m_Scanning)
+                        if (!m_Scanning || scan != m_Scan)
                         {
                             return;
                         }
