@@ -126,7 +126,7 @@ namespace CT868BLEManagementTool
       AutoUpdater.RemindLaterTimeSpan = RemindLaterFormat.Minutes;
       AutoUpdater.RemindLaterAt = 1;
 
-      AutoUpdater.Start(@"http://updates.example/files/CTBEACONUpdateTool_UpdateInfo.xml");
+      AutoUpdater.Start(ConfigurationManager.AppSettings["UpdateInfoAddress"]);
 
       // Initialize in case we need to scan
       BleDongle.dongleConnectionInfo.bleScannerCb = null;
@@ -1013,7 +1013,7 @@ namespace CT868BLEManagementTool
         AddedAutoupdateHandler = true;
         AutoUpdater.CheckForUpdateEvent += AutoUpdaterOnCheckForUpdateEvent;
       }
-      AutoUpdater.Start("");
+      AutoUpdater.Start(ConfigurationManager.AppSettings["UpdateInfoAddress"]);
     }
 
     private void AutoUpdaterOnCheckForUpdateEvent(UpdateInfoEventArgs args)
