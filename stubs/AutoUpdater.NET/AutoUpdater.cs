@@ -13,7 +13,7 @@ using System.Xml.Linq;
 
 namespace AutoUpdaterDotNET
 {
-    public enum RemindLaterFormat { Minutes, Hours, Days }
+    public enum RemindLaterFormat { Minutes }
 
     public class Mandatory
     {
@@ -36,10 +36,11 @@ namespace AutoUpdaterDotNET
 
         public static event CheckForUpdateEventHandler CheckForUpdateEvent;
 
-        public static bool ShowSkipButton = true;
-        public static bool LetUserSelectRemindLater = true;
-        public static RemindLaterFormat RemindLaterTimeSpan = RemindLaterFormat.Days;
-        public static int RemindLaterAt = 2;
+        // Settings of the library's own dialog, which this stand-in does not show.
+        public static bool ShowSkipButton;
+        public static bool LetUserSelectRemindLater;
+        public static RemindLaterFormat RemindLaterTimeSpan;
+        public static int RemindLaterAt;
 
         public static void Start(string appCast)
         {

@@ -44,7 +44,7 @@ namespace CySmart.DongleCommunicator.API
                 StartHandle = s.StartHandle,
                 EndHandle = s.EndHandle,
                 Characteristics = InRange(s.StartHandle, s.EndHandle).Where(a => a.UUID != null)
-                                  .Select(a => new CyGattCharacteristic { Handle = a.Handle, UUID = a.UUID }).ToList()
+                                  .Select(a => new CyGattCharacteristic()).ToList()
             }).ToList();
         }
     }

@@ -246,14 +246,14 @@ namespace CySmart.DongleCommunicator.API
         public CyApiErr DiscoverCharacteristics(CyDiscoverCharacteristicsInfo info, CyDiscoverCharacteristicsCallback callback)
         {
             var characteristics = Peer.Table.InRange(info.StartHandle, info.EndHandle).Where(a => a.UUID != null)
-                                  .Select(a => new CyGattCharacteristic { Handle = a.Handle, UUID = a.UUID }).ToList();
+                                  .Select(a => new CyGattCharacteristic()).ToList();
             return Answer(() => callback.OnCharacteristicsDiscovered(new CyDiscoverCharacteristicsResult { Characteristics = characteristics }, CyStatus.CY_OK));
         }
 
         public CyApiErr DiscoverDescriptors(CyDiscoverDescriptorsInfo info, CyDiscoverDescriptorsCallback callback)
         {
             var descriptors = Peer.Table.InRange(info.StartHandle, info.EndHandle).Where(a => a.UUID == null)
-                              .Select(a => new CyGattDescriptor { Handle = a.Handle }).ToList();
+                              .Select(a => new CyGattDescriptor()).ToList();
             return Answer(() => callback.OnDescriptorsDiscovered(new CyDiscoverDescriptorsResult { Descriptors = descriptors }, CyStatus.CY_OK));
         }
 
@@ -266,7 +266,7 @@ namespace CySmart.DongleCommunicator.API
         public CyApiErr ReadCharacteristicByUUID(CyReadCharacteristicByUUIDInfo info)
         {
             var records = Peer.Table.InRange(info.StartHandle, info.EndHandle).Where(a => info.UUID.Equals(a.UUID))
-                          .Select(a => new CyGattReadByUUIDRecord { Handle = a.Handle, Value = a.Value.ToArray() }).ToList();
+                          .Select(a => new CyGattReadByUUIDRecord { Value = a.Value.ToArray() }).ToList();
             return Answer(() => m_GattCallback.OnCharacteristicReadByUUID(new CyGattReadByUUIDResult { Records = records },
                                                                            records.Count > 0 ? CyStatus.CY_OK : Communicator.ATTRIBUTE_NOT_FOUND));
         }
@@ -274,7 +274,7 @@ namespace CySmart.DongleCommunicator.API
         public CyApiErr ReadCharacteristic(CyGattReadInfo info)
         {
             Attribute attribute = Peer.Table.Find(info.Handle);
-            var result = new CyGattReadResult { Handle = info.Handle, Value = attribute == null ? null : attribute.Value.ToArray() };
+            var result = new CyGattReadResult { Value = attribute == null ? null : attribute.Value.ToArray() };
             return Answer(() => m_GattCallback.OnCharacteristicRead(result, attribute == null ? Communicator.INVALID_HANDLE : CyStatus.CY_OK));
         }
 
@@ -342,7 +342,7 @@ namespace CySmart.DongleCommunicator.API
             }
             Communicator.Later(() =>
             {
-                var result = new CyGattWriteResult { Handle = info.Handle };
+                var result = new CyGattWriteResult();
                 if (descriptor)
                 {
                     m_GattCallback.OnDescriptorWrite(result, status);

@@ -187,13 +187,10 @@ namespace CySmart.DongleCommunicator.API
 
     public class CyGattCharacteristic
     {
-        public ushort Handle { get; set; }
-        public CyUUID UUID { get; set; }
     }
 
     public class CyGattDescriptor
     {
-        public ushort Handle { get; set; }
     }
 
     public class CyGattService
@@ -261,7 +258,6 @@ namespace CySmart.DongleCommunicator.API
 
     public class CyGattReadByUUIDRecord
     {
-        public ushort Handle { get; set; }
         public byte[] Value { get; set; }
     }
 
@@ -282,7 +278,6 @@ namespace CySmart.DongleCommunicator.API
 
     public class CyGattReadResult
     {
-        public ushort Handle { get; set; }
         public byte[] Value { get; set; }
     }
 
@@ -300,7 +295,6 @@ namespace CySmart.DongleCommunicator.API
 
     public class CyGattWriteResult
     {
-        public ushort Handle { get; set; }
     }
 
     public class CyCharacteristicChangedInfo
