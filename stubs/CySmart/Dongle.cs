@@ -310,11 +310,15 @@ namespace CySmart.DongleCommunicator.API
         /// </summary>
         private CyApiErr Write(CyGattWriteInfo info, bool descriptor)
         {
+            if (Closed)
+            {
+                return new CyApiErr("The device is not connected");
+            }
             Attribute attribute = Peer.Table.Find(info.Handle);
             CyStatus status = attribute == null ? Communicator.INVALID_HANDLE : CyStatus.CY_OK;
             byte[] notification = null;
             bool exit = false;
-            if (!Closed && !Peer.InBootloader && info.Handle == Peer.BootModeHandle)
+            if (!Peer.InBootloader && info.Handle == Peer.BootModeHandle)
             {
                 Peer.WriteBootMode(info.Value);
                 status = CyStatus.CY_OK;
@@ -323,7 +327,7 @@ namespace CySmart.DongleCommunicator.API
             {
                 attribute.Value = info.Value.ToArray();
             }
-            if (!Closed && attribute != null && Peer.InBootloader && BOOTLOADER_COMMAND_UUID.Equals(attribute.UUID))
+            if (attribute != null && Peer.InBootloader && BOOTLOADER_COMMAND_UUID.Equals(attribute.UUID))
             {
                 notification = Peer.BootloaderCommand(info.Value, out exit);
                 Attribute configuration = Peer.Table.Find((ushort)(info.Handle + 1));
@@ -335,10 +339,6 @@ namespace CySmart.DongleCommunicator.API
             if (exit)
             {
                 Closed = true;
-            }
-            if (Closed && !exit)
-            {
-                return new CyApiErr("The device is not connected");
             }
             Communicator.Later(() =>
             {
