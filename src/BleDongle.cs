@@ -443,8 +443,8 @@ namespace CT868BLEManagementTool
                         result = ConnectToPeer(deviceAddress);
                     }
                     // Only the connect step is retried. A failure after the connection succeeds
-                    // resets the dongle and falls through to the loop condition, which retries
-                    // from connect while attempts remain.
+                    // resets the dongle, uses up an attempt and falls through to the loop
+                    // condition, which retries from connect while attempts remain.
                     if ((result.IsOK == false) && (connect_retries > 0))
                     {
                         connect_retries--;
@@ -502,6 +502,7 @@ namespace CT868BLEManagementTool
                         // attempt.
                         if (!result.IsOK || QuitNowFlag)
                         {
+                            connect_retries--;
                             DisconnectFromPeer();
                             CySmartDongleMgr.GetInstance().CloseCommunicator(dongleConnectionInfo.dongleCommunicator);
                             ConnectToDongle(dongleConnectionInfo.Port, dongleConnectionInfo.Type);

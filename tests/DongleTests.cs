@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using CT868BLEManagementTool;
 using CySmart.DongleCommunicator.API;
@@ -16,7 +17,8 @@ namespace CT868BLEManagementTool.Tests
     public class DongleTests
     {
         private const ulong CONFIGURABLE_BEACON = 0x00A050100001, CTBEACON = 0x00A050200001,
-                            FAR_BEACON = 0x00A050300001, FOREIGN_ADVERTISER = 0x5CF370000001;
+                            FAR_BEACON = 0x00A050300001, UNDISCOVERABLE_BEACON = 0x00A050400001,
+                            FOREIGN_ADVERTISER = 0x5CF370000001;
 
         public DongleTests()
         {
@@ -62,10 +64,15 @@ namespace CT868BLEManagementTool.Tests
             Assert.False(BleDongle.peerConnectionInfo.Connected);
         }
 
-        [Fact]
-        public void ConnectPairAndDiscover_GivesUpOnAnAddressNotInRange()
+        [Theory]
+        [InlineData(0x00A0509999FF)]
+        [InlineData(UNDISCOVERABLE_BEACON)]
+        public async Task ConnectPairAndDiscover_GivesUpOnAnAddressNotInRangeOrAPeerItCannotDiscover(ulong address)
         {
-            Assert.True(BleDongle.ConnectPairAndDiscover(0x00A0509999FF, null).IsNotOK);
+            var attempts = Task.Run(() => BleDongle.ConnectPairAndDiscover(address, null));
+
+            Assert.Same(attempts, await Task.WhenAny(attempts, Task.Delay(TimeSpan.FromSeconds(120))));
+            Assert.True((await attempts).IsNotOK);
             Assert.False(BleDongle.peerConnectionInfo.Connected);
         }
 
