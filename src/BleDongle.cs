@@ -470,7 +470,7 @@ namespace CT868BLEManagementTool
                             connect_retries = 0;
                         }
                     }
-                    else if (result.IsOk)
+                    else if (result.IsOK)
                     {
                         if ((result.IsOK) && (!QuitNowFlag))
                         {

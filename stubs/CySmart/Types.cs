@@ -27,9 +27,7 @@ namespace CySmart.Common.Base
 
         public string Message { get; private set; }
         public bool IsOK { get { return !m_IsError; } }
-        public bool IsOk { get { return IsOK; } }
         public bool IsNotOK { get { return m_IsError; } }
-        public bool IsNotOk { get { return m_IsError; } }
     }
 }
 
