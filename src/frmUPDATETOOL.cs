@@ -454,6 +454,14 @@ namespace CT868BLEManagementTool
                                       MessageBox.Show("Write error...\r\n\r\n" + r.Description + ":\r\n\r\nWritten (" + r.Value + ") <> Read (" + value + ")\r\n\r\n>>> Parameter or Device may be locked! <<<", Properties.Resources.error_FailedDuringWriteAction, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     }
                                   }
+                                  else
+                                  {
+                                    writeOk = false;
+                                  }
+                                }
+                                else
+                                {
+                                  writeOk = false;
                                 }
                               }
                             }
@@ -481,6 +489,10 @@ namespace CT868BLEManagementTool
                         // Release connection
                         BleDongle.DisconnectFromPeer();
                         PlaySound(Properties.Resources.Windows_Hardware_Remove);
+                        m_ProcessStateNew = PROCESS_STATES.SCAN;
+                      }
+                      else
+                      {
                         m_ProcessStateNew = PROCESS_STATES.SCAN;
                       }
                     }
