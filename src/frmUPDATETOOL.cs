@@ -357,6 +357,7 @@ namespace CT868BLEManagementTool
                                 updateRequired = updateToNewerVersionAllowed(textBox_SoftwareRev.Text, FirmwareINBEACON.INBEACON_V201_latest_version);
                                 break;                            
                               default:
+                                notSupported = true;
                                 break;
                             }
                           }
@@ -517,7 +518,7 @@ namespace CT868BLEManagementTool
         {
           if (--m_DeviceDelayList[i].DelayTime == 0)
           {
-            m_DeviceDelayList.RemoveAt(i);
+            m_DeviceDelayList.RemoveAt(i--);
           }
         }
         // Switch back to scanning
@@ -736,7 +737,7 @@ namespace CT868BLEManagementTool
                   }
                   break;
                 default:
-                  throw new ArgumentOutOfRangeException();
+                  break;
               }
             }
           }
@@ -897,11 +898,12 @@ namespace CT868BLEManagementTool
           m_StorageLocation = Path.GetDirectoryName(openConfigurationFileDialog.FileName);
 
           SetWindowHeight();
+          textBox_ConfigFileRevision.Text = dataSet_frmUPDATETOOL.tbl_CurrentDeviceConfiguration[0].Version;
         }
-        textBox_ConfigFileRevision.Text = dataSet_frmUPDATETOOL.tbl_CurrentDeviceConfiguration[0].Version;
       }
-      catch (Exception)
+      catch (Exception exception)
       {
+        MessageBox.Show(exception.Message, Properties.Resources.error_FailedDuringReadAction, MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
 
       timer1.Enabled = true;
@@ -921,8 +923,9 @@ namespace CT868BLEManagementTool
           m_StorageLocation = Path.GetDirectoryName(saveConfigurationFileDialog.FileName);
         }
       }
-      catch (Exception)
+      catch (Exception exception)
       {
+        MessageBox.Show(exception.Message, Properties.Resources.error_FailedDuringWriteAction, MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
 
       timer1.Enabled = true;
