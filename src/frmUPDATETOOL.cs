@@ -490,12 +490,8 @@ namespace CT868BLEManagementTool
                         // Release connection
                         BleDongle.DisconnectFromPeer();
                         PlaySound(Properties.Resources.Windows_Hardware_Remove);
-                        m_ProcessStateNew = PROCESS_STATES.SCAN;
                       }
-                      else
-                      {
-                        m_ProcessStateNew = PROCESS_STATES.SCAN;
-                      }
+                      m_ProcessStateNew = PROCESS_STATES.SCAN;
                     }
                   }
                 }
