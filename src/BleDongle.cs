@@ -2301,6 +2301,8 @@ namespace CT868BLEManagementTool
             {
                 byte[] packet = null;
                 byte[] responseData = null;
+                // Stays an error when the device came back without its bootloader service.
+                result = new CyApiErr("Error during initialising for bootloader mode");
                 // The bootloader service is identified by its 128-bit UUID. UUID128 is stored
                 // least significant byte first, so it is reversed before comparing with the
                 // constant's text.
@@ -2318,7 +2320,8 @@ namespace CT868BLEManagementTool
                             // Notifications must be enabled before any command is sent, because
                             // every response arrives as a notification. Without this,
                             // BootloaderCommand always times out.
-                            if (WriteDescriptor(GetBleBootloaderDescHandler(), CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_BYTE_ARRAY, null, BitConverter.GetBytes(ENABLE_NOTIFICATION)).IsOK == false)
+                            result = WriteDescriptor(GetBleBootloaderDescHandler(), CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_BYTE_ARRAY, null, BitConverter.GetBytes(ENABLE_NOTIFICATION));
+                            if (result.IsOK == false)
                             {
                                 break;
                             }

@@ -134,5 +134,28 @@ namespace CT868BLEManagementTool.Tests
             Assert.Equal(FirmwareCTBEACON.CTBEACON_V201_latest_version, BleDongle.peerConnectionInfo.GenericInfo.FirmwareRevision);
             BleDongle.DisconnectFromPeer();
         }
+
+        [Theory]
+        [InlineData("bootmode ")] // it does not restart into its bootloader
+        [InlineData("attr 80 ")]  // its bootloader cannot notify
+        public void UpdateFirmware_FailsOnABeaconWithout(string line)
+        {
+            // The example file's CTBEACON, without the line.
+            string peers = Path.Combine(Path.GetTempPath(), "peers-without-" + line.Split(' ')[0] + ".txt");
+            File.WriteAllLines(peers, File.ReadAllLines(Environment.GetEnvironmentVariable("DONGLE_PEERS_FILE"))
+                                          .SkipWhile(l => l != "peer 00:A0:50:20:00:01").TakeWhile(l => l != "")
+                                          .Where(l => !l.StartsWith(line)));
+            Environment.SetEnvironmentVariable("DONGLE_PEERS_FILE", peers);
+            Connect(CTBEACON);
+            // Closes the error box that UpdateFirmware shows.
+            var closer = new System.Windows.Forms.Timer { Interval = 200 };
+            closer.Tick += (sender, e) => Application.OpenForms.Cast<Form>().Where(form => form.Modal).ToList().ForEach(form => form.Close());
+            closer.Start();
+
+            var result = BleDongle.UpdateFirmware(CTBEACON, null, FirmwareCTBEACON.CTBEACON_V201_latest_data, "CTBEACON", null, null, new Form());
+
+            closer.Stop();
+            Assert.True(result.IsNotOK);
+        }
     }
 }
