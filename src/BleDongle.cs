@@ -551,7 +551,7 @@ namespace CT868BLEManagementTool
         private static CyApiErr ConnectToPeer(ulong deviceAddress)
         {
             var result = CyApiErr.OK;
-            ICyBleDevice polledItem = null;
+            ICyBleDevice connectedDevice = null;
             if (peerConnectionInfo.Connected == false && dongleConnectionInfo.Scanning == false)
             {
                 var waitHandle = new AutoResetEvent(false);
@@ -560,7 +560,7 @@ namespace CT868BLEManagementTool
                 {
                     if (status == CyStatus.CY_OK)
                     {
-                        polledItem = connResult.Device;
+                        connectedDevice = connResult.Device;
                     }
                     else
                     {
@@ -607,7 +607,7 @@ namespace CT868BLEManagementTool
                     // these objects, so these must exist before PairWithPeer runs.
                     if (result.IsOK)
                     {
-                        peerConnectionInfo.DeviceHandle = polledItem;
+                        peerConnectionInfo.DeviceHandle = connectedDevice;
                         peerConnectionInfo.Connected = true;
                         peerConnectionInfo.Disconnected = false;
                         peerConnectionInfo.Paired = false;
@@ -725,14 +725,14 @@ namespace CT868BLEManagementTool
             var result = CyApiErr.OK;
             if (peerConnectionInfo.Paired == true && dongleConnectionInfo.Scanning == false)
             {
-                List<CyGattService> polledItem = null;
+                List<CyGattService> discoveredServices = null;
                 var waitHandle = new AutoResetEvent(false);
 
                 peerConnectionInfo.DiscoverPrimaryServicesCallback.DiscoveredPrimaryServicesHandler = (services, status) =>
                 {
                     if (status == CyStatus.CY_OK)
                     {
-                        polledItem = services;
+                        discoveredServices = services;
                     }
                     else
                     {
@@ -749,7 +749,7 @@ namespace CT868BLEManagementTool
                     }
                     if (result.IsOK)
                     {
-                        peerConnectionInfo.PrimaryServices = polledItem;
+                        peerConnectionInfo.PrimaryServices = discoveredServices;
                     }
                 }
             }
@@ -766,7 +766,7 @@ namespace CT868BLEManagementTool
             var result = CyApiErr.OK;
             if (peerConnectionInfo.Paired == true && dongleConnectionInfo.Scanning == false)
             {
-                List<CyGattCharacteristic> polledItem = null;
+                List<CyGattCharacteristic> discoveredCharacteristics = null;
                 var waitHandle = new AutoResetEvent(false);
 
                 ushort startHandle = 0;
@@ -791,7 +791,7 @@ namespace CT868BLEManagementTool
                     {
                         if (status == CyStatus.CY_OK)
                         {
-                            polledItem = characteristics.Characteristics;
+                            discoveredCharacteristics = characteristics.Characteristics;
                         }
                         else
                         {
@@ -808,7 +808,7 @@ namespace CT868BLEManagementTool
                         }
                         if (result.IsOK)
                         {
-                            peerConnectionInfo.CustomCharacteristicsInfo = polledItem;
+                            peerConnectionInfo.CustomCharacteristicsInfo = discoveredCharacteristics;
                         }
                     }
                 }
@@ -825,7 +825,7 @@ namespace CT868BLEManagementTool
             var result = CyApiErr.OK;
             if (peerConnectionInfo.Paired == true && dongleConnectionInfo.Scanning == false)
             {
-                List<CyGattDescriptor> polledItem = null;
+                List<CyGattDescriptor> discoveredDescriptors = null;
                 var waitHandle = new AutoResetEvent(false);
 
                 ushort startHandle = 0;
@@ -848,7 +848,7 @@ namespace CT868BLEManagementTool
                     {
                         if (status == CyStatus.CY_OK)
                         {
-                            polledItem = descriptorsResult.Descriptors;
+                            discoveredDescriptors = descriptorsResult.Descriptors;
                         }
                         else
                         {
@@ -865,7 +865,7 @@ namespace CT868BLEManagementTool
                         }
                         if (result.IsOK)
                         {
-                            peerConnectionInfo.CustomDescriptorsInfo = polledItem;
+                            peerConnectionInfo.CustomDescriptorsInfo = discoveredDescriptors;
                         }
                     }
                 }
@@ -916,7 +916,7 @@ namespace CT868BLEManagementTool
             var result = CyApiErr.OK;
             if (peerConnectionInfo.Paired == true && dongleConnectionInfo.Scanning == false)
             {
-                string polledItem = null;
+                string readText = null;
                 var waitHandle = new AutoResetEvent(false);
                 peerConnectionInfo.GattClientCallback.CharacteristicReadByUUIDHandler = (readResult, status) =>
                 {
@@ -930,7 +930,7 @@ namespace CT868BLEManagementTool
                                 {
                                     // Each byte becomes one char, so multi-byte UTF-8 text comes
                                     // out as separate Latin-1 characters.
-                                    polledItem += Convert.ToChar(item).ToString();
+                                    readText += Convert.ToChar(item).ToString();
                                 }
                             }
                         }
@@ -950,7 +950,7 @@ namespace CT868BLEManagementTool
                     }
                     if (result.IsOK)
                     {
-                        value = polledItem;
+                        value = readText;
                     }
                 }
             }
@@ -969,13 +969,11 @@ namespace CT868BLEManagementTool
                                                   ref byte[] byteArray)
         {
             var result = CyApiErr.OK;
-            // Copied into a local so that the lambda captures a stable value.
-            var newFormat = format;
-            string polledItem = null;
+            string readText = null;
             string status_string = null;
             if (peerConnectionInfo.Paired == true && dongleConnectionInfo.Scanning == false)
             {
-                byte[] arrayItem = null;
+                byte[] readBytes = null;
                 var waitHandle = new AutoResetEvent(false);
                 peerConnectionInfo.GattClientCallback.CharacteristicReadHandler = (readResult, status) =>
                 {
@@ -985,62 +983,62 @@ namespace CT868BLEManagementTool
                         // Multi-byte values are little-endian. For example, bytes 34 12 read as
                         // UINT16 give 0x1234 = 4660. A value shorter than the format, or an
                         // unknown format, throws here. The exception is swallowed and leaves
-                        // polledItem null, so the caller's value stays unchanged while the result
+                        // readText null, so the caller's value stays unchanged while the result
                         // is OK.
                         try
                         {
-                            switch (newFormat)
+                            switch (format)
                             {
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_BOOLEAN:
-                                    polledItem = (readResult.Value[0] != 0) ? ("1") : ("0"); 
+                                    readText = (readResult.Value[0] != 0) ? ("1") : ("0"); 
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT2:
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT4:
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT8:
                                     // UINT2 and UINT4 are read as a whole byte; no bits are masked
                                     // out.
-                                    byte value1 = Convert.ToByte(readResult.Value[0]);
-                                    polledItem = (value1.ToString(System.Globalization.CultureInfo.InvariantCulture)); break;
+                                    byte uint8Value = Convert.ToByte(readResult.Value[0]);
+                                    readText = (uint8Value.ToString(System.Globalization.CultureInfo.InvariantCulture)); break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT12:
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT16:
-                                    UInt16 value2 = Convert.ToUInt16(readResult.Value[0] + readResult.Value[1] * 256);
-                                    polledItem = (value2.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                    UInt16 uint16Value = Convert.ToUInt16(readResult.Value[0] + readResult.Value[1] * 256);
+                                    readText = (uint16Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT24:
-                                    UInt32 value3 = Convert.ToUInt32(readResult.Value[0] +
-                                                                    (readResult.Value[1] * 256) +
-                                                                    (readResult.Value[2] * 256 * 256));
-                                    polledItem = (value3.ToString(System.Globalization.CultureInfo.InvariantCulture)); break;
+                                    UInt32 uint24Value = Convert.ToUInt32(readResult.Value[0] +
+                                                                         (readResult.Value[1] * 256) +
+                                                                         (readResult.Value[2] * 256 * 256));
+                                    readText = (uint24Value.ToString(System.Globalization.CultureInfo.InvariantCulture)); break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT32:
-                                    UInt32 value4 = Convert.ToUInt32(readResult.Value[0] +
-                                                                    (readResult.Value[1] * 256) +
-                                                                    (readResult.Value[2] * 256 * 256) +
-                                                                    (readResult.Value[3] * 256 * 256 * 256));
-                                    polledItem = (value4).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    UInt32 uint32Value = Convert.ToUInt32(readResult.Value[0] +
+                                                                         (readResult.Value[1] * 256) +
+                                                                         (readResult.Value[2] * 256 * 256) +
+                                                                         (readResult.Value[3] * 256 * 256 * 256));
+                                    readText = (uint32Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT48:
-                                    UInt64 value5 = Convert.ToUInt64(readResult.Value[0] +
-                                                                    (readResult.Value[1] * 256) +
-                                                                    (readResult.Value[2] * 256 * 256) +
-                                                                    (readResult.Value[3] * 256 * 256 * 256) +
-                                                                    (readResult.Value[4] * 256 * 256 * 256 * 256L) +
-                                                                    (readResult.Value[5] * 256 * 256 * 256 * 256 * 256L));
-                                    polledItem = (value5).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    UInt64 uint48Value = Convert.ToUInt64(readResult.Value[0] +
+                                                                         (readResult.Value[1] * 256) +
+                                                                         (readResult.Value[2] * 256 * 256) +
+                                                                         (readResult.Value[3] * 256 * 256 * 256) +
+                                                                         (readResult.Value[4] * 256 * 256 * 256 * 256L) +
+                                                                         (readResult.Value[5] * 256 * 256 * 256 * 256 * 256L));
+                                    readText = (uint48Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT64:
-                                    UInt64 value6 = Convert.ToUInt64(readResult.Value[0] +
-                                                                    (readResult.Value[1] * 256) +
-                                                                    (readResult.Value[2] * 256 * 256) +
-                                                                    (readResult.Value[3] * 256 * 256 * 256) +
-                                                                    (readResult.Value[4] * 256 * 256 * 256 * 256L) +
-                                                                    (readResult.Value[5] * 256 * 256 * 256 * 256 * 256L) +
-                                                                    (readResult.Value[6] * 256 * 256 * 256 * 256 * 256 * 256L) +
-                                                                    (readResult.Value[7] * 256 * 256 * 256 * 256 * 256 * 256 * 256L));
-                                    polledItem = (value6).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    UInt64 uint64Value = Convert.ToUInt64(readResult.Value[0] +
+                                                                         (readResult.Value[1] * 256) +
+                                                                         (readResult.Value[2] * 256 * 256) +
+                                                                         (readResult.Value[3] * 256 * 256 * 256) +
+                                                                         (readResult.Value[4] * 256 * 256 * 256 * 256L) +
+                                                                         (readResult.Value[5] * 256 * 256 * 256 * 256 * 256L) +
+                                                                         (readResult.Value[6] * 256 * 256 * 256 * 256 * 256 * 256L) +
+                                                                         (readResult.Value[7] * 256 * 256 * 256 * 256 * 256 * 256 * 256L));
+                                    readText = (uint64Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT8:
-                                    sbyte value7 = (sbyte)Convert.ToByte(readResult.Value[0]);
-                                    polledItem = value7.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    sbyte int8Value = (sbyte)Convert.ToByte(readResult.Value[0]);
+                                    readText = int8Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT12:
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT16:
@@ -1048,59 +1046,59 @@ namespace CT868BLEManagementTool
                                     // upward overflow instead of becoming negative, and the
                                     // swallowed exception leaves the result empty. The same holds
                                     // for INT24 and INT32, where the sign bit is not extended.
-                                    Int16 value8 = Convert.ToInt16(readResult.Value[0] + readResult.Value[1] * 256);
-                                    polledItem = (value8).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    Int16 int16Value = Convert.ToInt16(readResult.Value[0] + readResult.Value[1] * 256);
+                                    readText = (int16Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT24:
-                                    Int32 value9 = Convert.ToInt32(readResult.Value[0] +
-                                                                 (readResult.Value[1] * 256) +
-                                                                 (readResult.Value[2] * 256 * 256));
-                                    polledItem = (value9).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    Int32 int24Value = Convert.ToInt32(readResult.Value[0] +
+                                                                      (readResult.Value[1] * 256) +
+                                                                      (readResult.Value[2] * 256 * 256));
+                                    readText = (int24Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT32:
-                                    Int32 value10 = Convert.ToInt32(readResult.Value[0] +
-                                                                  (readResult.Value[1] * 256) +
-                                                                  (readResult.Value[2] * 256 * 256) +
-                                                                  (readResult.Value[3] * 256 * 256 * 256));
-                                    polledItem = (value10).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    Int32 int32Value = Convert.ToInt32(readResult.Value[0] +
+                                                                      (readResult.Value[1] * 256) +
+                                                                      (readResult.Value[2] * 256 * 256) +
+                                                                      (readResult.Value[3] * 256 * 256 * 256));
+                                    readText = (int32Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT48:
-                                    Int64 value11 = Convert.ToInt64(readResult.Value[0] +
-                                                                  (readResult.Value[1] * 256) +
-                                                                  (readResult.Value[2] * 256 * 256) +
-                                                                  (readResult.Value[3] * 256 * 256 * 256) +
-                                                                  (readResult.Value[4] * 256 * 256 * 256 * 256L) +
-                                                                  (readResult.Value[5] * 256 * 256 * 256 * 256 * 256L));
-                                    polledItem = (value11).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    Int64 int48Value = Convert.ToInt64(readResult.Value[0] +
+                                                                      (readResult.Value[1] * 256) +
+                                                                      (readResult.Value[2] * 256 * 256) +
+                                                                      (readResult.Value[3] * 256 * 256 * 256) +
+                                                                      (readResult.Value[4] * 256 * 256 * 256 * 256L) +
+                                                                      (readResult.Value[5] * 256 * 256 * 256 * 256 * 256L));
+                                    readText = (int48Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT64:
-                                    Int64 value12 = Convert.ToInt64(readResult.Value[0] +
-                                                                   (readResult.Value[1] * 256) +
-                                                                   (readResult.Value[2] * 256 * 256) +
-                                                                   (readResult.Value[3] * 256 * 256 * 256) +
-                                                                   (readResult.Value[4] * 256 * 256 * 256 * 256L) +
-                                                                   (readResult.Value[5] * 256 * 256 * 256 * 256 * 256L) +
-                                                                   (readResult.Value[6] * 256 * 256 * 256 * 256 * 256 * 256L) +
-                                                                   (readResult.Value[7] * 256 * 256 * 256 * 256 * 256 * 256 * 256L));
-                                    polledItem = (value12).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                    Int64 int64Value = Convert.ToInt64(readResult.Value[0] +
+                                                                      (readResult.Value[1] * 256) +
+                                                                      (readResult.Value[2] * 256 * 256) +
+                                                                      (readResult.Value[3] * 256 * 256 * 256) +
+                                                                      (readResult.Value[4] * 256 * 256 * 256 * 256L) +
+                                                                      (readResult.Value[5] * 256 * 256 * 256 * 256 * 256L) +
+                                                                      (readResult.Value[6] * 256 * 256 * 256 * 256 * 256 * 256L) +
+                                                                      (readResult.Value[7] * 256 * 256 * 256 * 256 * 256 * 256 * 256L));
+                                    readText = (int64Value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_1:
-                                    polledItem = BitConverter.ToString(readResult.Value, 0, 1).Replace("-", string.Empty);
+                                    readText = BitConverter.ToString(readResult.Value, 0, 1).Replace("-", string.Empty);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_2:
-                                    polledItem = BitConverter.ToString(readResult.Value, 0, 1).Replace("-", string.Empty) +
-                                                 BitConverter.ToString(readResult.Value, 1, 1).Replace("-", string.Empty);
+                                    readText = BitConverter.ToString(readResult.Value, 0, 1).Replace("-", string.Empty) +
+                                               BitConverter.ToString(readResult.Value, 1, 1).Replace("-", string.Empty);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_3:
-                                    polledItem = BitConverter.ToString(readResult.Value, 0, 1).Replace("-", string.Empty) +
-                                                 BitConverter.ToString(readResult.Value, 1, 1).Replace("-", string.Empty) +
-                                                 BitConverter.ToString(readResult.Value, 2, 1).Replace("-", string.Empty);
+                                    readText = BitConverter.ToString(readResult.Value, 0, 1).Replace("-", string.Empty) +
+                                               BitConverter.ToString(readResult.Value, 1, 1).Replace("-", string.Empty) +
+                                               BitConverter.ToString(readResult.Value, 2, 1).Replace("-", string.Empty);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_4:
-                                    polledItem = BitConverter.ToString(readResult.Value, 0, 1).Replace("-", string.Empty) +
-                                                 BitConverter.ToString(readResult.Value, 1, 1).Replace("-", string.Empty) +
-                                                 BitConverter.ToString(readResult.Value, 2, 1).Replace("-", string.Empty) +
-                                                 BitConverter.ToString(readResult.Value, 3, 1).Replace("-", string.Empty);
+                                    readText = BitConverter.ToString(readResult.Value, 0, 1).Replace("-", string.Empty) +
+                                               BitConverter.ToString(readResult.Value, 1, 1).Replace("-", string.Empty) +
+                                               BitConverter.ToString(readResult.Value, 2, 1).Replace("-", string.Empty) +
+                                               BitConverter.ToString(readResult.Value, 3, 1).Replace("-", string.Empty);
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UTF8_STRING:
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UTF16_STRING:
@@ -1110,13 +1108,13 @@ namespace CT868BLEManagementTool
                                         {
                                             if (item != 0)
                                             {
-                                                polledItem += Convert.ToChar(item).ToString();
+                                                readText += Convert.ToChar(item).ToString();
                                             }
                                         }
                                     }
                                     break;
                                 case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_BYTE_ARRAY:
-                                    arrayItem = readResult.Value;
+                                    readBytes = readResult.Value;
                                     break;
                                 default:
                                     throw new ArgumentOutOfRangeException();
@@ -1160,13 +1158,13 @@ namespace CT868BLEManagementTool
                         // Each output is written only when its format produced something. Strings
                         // and arrays from earlier calls survive a format that fills the other
                         // output.
-                        if (polledItem != null)
+                        if (readText != null)
                         {
-                            value = polledItem;
+                            value = readText;
                         }
-                        if (arrayItem != null)
+                        if (readBytes != null)
                         {
-                            byteArray = arrayItem;
+                            byteArray = readBytes;
                         }
                     }
                 }
@@ -1195,8 +1193,8 @@ namespace CT868BLEManagementTool
             var result = CyApiErr.OK;
             if (peerConnectionInfo.Paired == true && dongleConnectionInfo.Scanning == false)
             {
-                byte[] polledItem = null;
-                var arrayItem = new List<byte>();
+                byte[] writeData = null;
+                var writeDataList = new List<byte>();
                 var waitHandle = new AutoResetEvent(false);
                 peerConnectionInfo.GattClientCallback.CharacteristicWriteHandler = (writeResult, status) =>
                 {
@@ -1212,84 +1210,84 @@ namespace CT868BLEManagementTool
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT2:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT4:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT8:
-                        polledItem = new byte[] { Convert.ToByte(value) }; 
+                        writeData = new byte[] { Convert.ToByte(value) }; 
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT8:
-                        polledItem = new byte[] { (byte)Convert.ToSByte(value) };
+                        writeData = new byte[] { (byte)Convert.ToSByte(value) };
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT12:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT16:
                         // BitConverter uses the machine's byte order, which is little-endian on
                         // Windows, so the peer receives the low byte first.
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt16(value)); break;
+                        writeData = BitConverter.GetBytes(Convert.ToUInt16(value)); break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT12:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT16:
-                        polledItem = BitConverter.GetBytes(Convert.ToInt16(value)); break;
+                        writeData = BitConverter.GetBytes(Convert.ToInt16(value)); break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT24:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt32(value));
+                        writeData = BitConverter.GetBytes(Convert.ToUInt32(value));
                         // 24-bit and 48-bit values are truncated from the wider conversion by
                         // keeping the low bytes. For example, 70000 = 0x011170 becomes 70 11 01.
-                        polledItem = new byte[] { polledItem[0], polledItem[1], polledItem[2] };
+                        writeData = new byte[] { writeData[0], writeData[1], writeData[2] };
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT24:
-                        polledItem = BitConverter.GetBytes(Convert.ToInt32(value));
-                        polledItem = new byte[] { polledItem[0], polledItem[1], polledItem[2] };
+                        writeData = BitConverter.GetBytes(Convert.ToInt32(value));
+                        writeData = new byte[] { writeData[0], writeData[1], writeData[2] };
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT32:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt32(value)); break;
+                        writeData = BitConverter.GetBytes(Convert.ToUInt32(value)); break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT32:
-                        polledItem = BitConverter.GetBytes(Convert.ToInt32(value)); break;
+                        writeData = BitConverter.GetBytes(Convert.ToInt32(value)); break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT48:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt64(value));
-                        polledItem = new byte[] { polledItem[0], polledItem[1], polledItem[2], polledItem[3], polledItem[4], polledItem[5] };
+                        writeData = BitConverter.GetBytes(Convert.ToUInt64(value));
+                        writeData = new byte[] { writeData[0], writeData[1], writeData[2], writeData[3], writeData[4], writeData[5] };
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT48:
-                        polledItem = BitConverter.GetBytes(Convert.ToInt64(value));
-                        polledItem = new byte[] { polledItem[0], polledItem[1], polledItem[2], polledItem[3], polledItem[4], polledItem[5] };
+                        writeData = BitConverter.GetBytes(Convert.ToInt64(value));
+                        writeData = new byte[] { writeData[0], writeData[1], writeData[2], writeData[3], writeData[4], writeData[5] };
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT64:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt64(value)); break;
+                        writeData = BitConverter.GetBytes(Convert.ToUInt64(value)); break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT64:
-                        polledItem = BitConverter.GetBytes(Convert.ToInt64(value)); break;
+                        writeData = BitConverter.GetBytes(Convert.ToInt64(value)); break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_1:
                         // Hex strings must have exactly two digits per byte, for example "0A1B"
                         // for HEX_STRING_2. A shorter string throws from Substring.
-                        arrayItem.Add(Convert.ToByte(value.Substring(0, 2), 16));
-                        polledItem = arrayItem.ToArray();
+                        writeDataList.Add(Convert.ToByte(value.Substring(0, 2), 16));
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_2:
-                        arrayItem.Add(Convert.ToByte(value.Substring(0, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(2, 2), 16));
-                        polledItem = arrayItem.ToArray();
+                        writeDataList.Add(Convert.ToByte(value.Substring(0, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(2, 2), 16));
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_3:
-                        arrayItem.Add(Convert.ToByte(value.Substring(0, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(2, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(4, 2), 16));
-                        polledItem = arrayItem.ToArray();
+                        writeDataList.Add(Convert.ToByte(value.Substring(0, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(2, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(4, 2), 16));
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_4:
-                        arrayItem.Add(Convert.ToByte(value.Substring(0, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(2, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(4, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(6, 2), 16));
-                        polledItem = arrayItem.ToArray();
+                        writeDataList.Add(Convert.ToByte(value.Substring(0, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(2, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(4, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(6, 2), 16));
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UTF8_STRING:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UTF16_STRING:
                         // Strings are padded with zeros to 8 based on the character count, so an
                         // ASCII value of 3 chars becomes 8 bytes. A value longer than 8 is sent
                         // unpadded at its full length.
-                        polledItem = System.Text.Encoding.UTF8.GetBytes(value);
-                        arrayItem = polledItem.ToList<byte>();
+                        writeData = System.Text.Encoding.UTF8.GetBytes(value);
+                        writeDataList = writeData.ToList<byte>();
                         for(int i = 0; i < 8 - value.Length; i++)
                         {
-                            arrayItem.Add((byte) 0);
+                            writeDataList.Add((byte) 0);
                         }
-                        polledItem = arrayItem.ToArray();
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_BYTE_ARRAY:
-                        polledItem = byteArray;
+                        writeData = byteArray;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -1298,13 +1296,13 @@ namespace CT868BLEManagementTool
                 // A payload larger than the negotiated MTU uses a long (prepared) write.
                 // GattMtuSize is 0 until the MTU exchange succeeds, and then every non-empty write
                 // takes the long path.
-                if (polledItem.Length > peerConnectionInfo.GattMtuSize)
+                if (writeData.Length > peerConnectionInfo.GattMtuSize)
                 {
-                    result = peerConnectionInfo.DeviceHandle.GattClient.WriteLongCharacteristic(new CyGattWriteInfo(handle, polledItem));
+                    result = peerConnectionInfo.DeviceHandle.GattClient.WriteLongCharacteristic(new CyGattWriteInfo(handle, writeData));
                 }
                 else
                 {
-                    result = peerConnectionInfo.DeviceHandle.GattClient.WriteCharacteristic(new CyGattWriteInfo(handle, polledItem));
+                    result = peerConnectionInfo.DeviceHandle.GattClient.WriteCharacteristic(new CyGattWriteInfo(handle, writeData));
                 }
 
                 if (result.IsOK)
@@ -1330,8 +1328,8 @@ namespace CT868BLEManagementTool
             var result = CyApiErr.OK;
             if (peerConnectionInfo.Paired == true && dongleConnectionInfo.Scanning == false)
             {
-                byte[] polledItem = null;
-                var arrayItem = new List<byte>();
+                byte[] writeData = null;
+                var writeDataList = new List<byte>();
                 var waitHandle = new AutoResetEvent(false);
                 peerConnectionInfo.GattClientCallback.DescriptorWriteHandler = (writeResult, status) =>
                 {
@@ -1348,78 +1346,78 @@ namespace CT868BLEManagementTool
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT4:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT8:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT8:
-                        polledItem = new byte[] { Convert.ToByte(value) };
+                        writeData = new byte[] { Convert.ToByte(value) };
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT12:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT16:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT12:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT16:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt16(value));
+                        writeData = BitConverter.GetBytes(Convert.ToUInt16(value));
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT24:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT24:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt32(value));
-                        polledItem = new byte[] { polledItem[0], polledItem[1], polledItem[2] };
+                        writeData = BitConverter.GetBytes(Convert.ToUInt32(value));
+                        writeData = new byte[] { writeData[0], writeData[1], writeData[2] };
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT32:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT32:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt32(value));
+                        writeData = BitConverter.GetBytes(Convert.ToUInt32(value));
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT48:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT48:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt64(value));
-                        polledItem = new byte[] { polledItem[0], polledItem[1], polledItem[2], polledItem[3], polledItem[4], polledItem[5] };
+                        writeData = BitConverter.GetBytes(Convert.ToUInt64(value));
+                        writeData = new byte[] { writeData[0], writeData[1], writeData[2], writeData[3], writeData[4], writeData[5] };
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UINT64:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_INT64:
-                        polledItem = BitConverter.GetBytes(Convert.ToUInt64(value));
+                        writeData = BitConverter.GetBytes(Convert.ToUInt64(value));
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_1:
-                        arrayItem.Add(Convert.ToByte(value.Substring(0, 2), 16));
-                        polledItem = arrayItem.ToArray();
+                        writeDataList.Add(Convert.ToByte(value.Substring(0, 2), 16));
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_2:
-                        arrayItem.Add(Convert.ToByte(value.Substring(0, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(2, 2), 16));
-                        polledItem = arrayItem.ToArray();
+                        writeDataList.Add(Convert.ToByte(value.Substring(0, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(2, 2), 16));
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_3:
-                        arrayItem.Add(Convert.ToByte(value.Substring(0, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(2, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(4, 2), 16));
-                        polledItem = arrayItem.ToArray();
+                        writeDataList.Add(Convert.ToByte(value.Substring(0, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(2, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(4, 2), 16));
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_HEX_STRING_4:
-                        arrayItem.Add(Convert.ToByte(value.Substring(0, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(2, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(4, 2), 16));
-                        arrayItem.Add(Convert.ToByte(value.Substring(6, 2), 16));
-                        polledItem = arrayItem.ToArray();
+                        writeDataList.Add(Convert.ToByte(value.Substring(0, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(2, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(4, 2), 16));
+                        writeDataList.Add(Convert.ToByte(value.Substring(6, 2), 16));
+                        writeData = writeDataList.ToArray();
                         break;
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UTF8_STRING:
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UTF16_STRING:
-                        polledItem = System.Text.Encoding.UTF8.GetBytes(value);
-                        arrayItem = polledItem.ToList<byte>();
+                        writeData = System.Text.Encoding.UTF8.GetBytes(value);
+                        writeDataList = writeData.ToList<byte>();
                         for (int i = 0; i < 8 - value.Length; i++)
                         {
-                            arrayItem.Add((byte)0);
+                            writeDataList.Add((byte)0);
                         }
-                        polledItem = arrayItem.ToArray();
+                        writeData = writeDataList.ToArray();
                         break;
 
                     case CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_BYTE_ARRAY:
-                        polledItem = byteArray;
+                        writeData = byteArray;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
-                if (polledItem.Length > peerConnectionInfo.GattMtuSize)
+                if (writeData.Length > peerConnectionInfo.GattMtuSize)
                 {
-                    result = peerConnectionInfo.DeviceHandle.GattClient.WriteLongDescriptor(new CyGattWriteInfo(handle, polledItem));
+                    result = peerConnectionInfo.DeviceHandle.GattClient.WriteLongDescriptor(new CyGattWriteInfo(handle, writeData));
                 }
                 else
                 {
-                    result = peerConnectionInfo.DeviceHandle.GattClient.WriteDescriptor(new CyGattWriteInfo(handle, polledItem));
+                    result = peerConnectionInfo.DeviceHandle.GattClient.WriteDescriptor(new CyGattWriteInfo(handle, writeData));
                 }
 
                 if (result.IsOK)
@@ -1535,14 +1533,14 @@ namespace CT868BLEManagementTool
                 // the current GenericInfo on every access.
                 for (i = 0; (CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), i].SRV != 0); i++)
                 {
-                    string polledItem1 = null;
-                    string polledItem2 = null;
+                    string description = null;
+                    string value = null;
                     CyApiErr result1 = ReadCharacteristic(CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), i].DESC, 
                                                           CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES.CYBLE_CPFD_UTF8_STRING,
-                                                          ref polledItem1, ref byteArray);
+                                                          ref description, ref byteArray);
                     CyApiErr result2 = ReadCharacteristic(CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), i].CHAR, 
                                                           CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), i].FORMAT,
-                                                          ref polledItem2, ref byteArray);
+                                                          ref value, ref byteArray);
                     // Compares against the shared OK instance by reference, so only results that
                     // are exactly that instance count as success.
                     if ((result1 == CyApiErr.Ok) && (result2 == CyApiErr.Ok))
@@ -1550,8 +1548,8 @@ namespace CT868BLEManagementTool
                         peerCustomInfo.Add(new PeerCustomInfo()
                         {
                             Handle = CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), i].CHAR,
-                            Description = polledItem1,
-                            Value = polledItem2,
+                            Description = description,
+                            Value = value,
                             Format = (UInt16)CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), i].FORMAT,
                             Visible = CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), i].VISIBLE
                         });
