@@ -234,12 +234,11 @@ namespace CT868BLEManagementTool
 
         /// <summary>
         /// A bootloader packet: start byte, command/result byte, 16-bit length, data, 16-bit
-        /// checksum, end byte. The defaults match BOOTLOADER_START_OF_PACKET and
-        /// BOOTLOADER_END_OF_PACKET.
+        /// checksum, end byte.
         /// </summary>
         public class BootloaderPacketInfo
         {
-            public byte StartOfPackage = 0x01, EndOfPacket = 0x17;
+            public byte StartOfPackage = BOOTLOADER_START_OF_PACKET, EndOfPacket = BOOTLOADER_END_OF_PACKET;
             public CyEnumDefenitions.BLE_BOOTLOADER_COMMANDS_RESULTS CommandResult;
             public ushort DataLength;
             public byte[] Data;
@@ -1282,7 +1281,7 @@ namespace CT868BLEManagementTool
                         writeDataList = writeData.ToList<byte>();
                         for(int i = 0; i < 8 - value.Length; i++)
                         {
-                            writeDataList.Add((byte) 0);
+                            writeDataList.Add(0);
                         }
                         writeData = writeDataList.ToArray();
                         break;
@@ -1400,7 +1399,7 @@ namespace CT868BLEManagementTool
                         writeDataList = writeData.ToList<byte>();
                         for (int i = 0; i < 8 - value.Length; i++)
                         {
-                            writeDataList.Add((byte)0);
+                            writeDataList.Add(0);
                         }
                         writeData = writeDataList.ToArray();
                         break;
@@ -1768,7 +1767,7 @@ namespace CT868BLEManagementTool
             // ArgumentException, which is swallowed, so the wait continues until the timeout.
             peerConnectionInfo.GattClientCallback.CharacteristicChangedHandler = (info) =>
             {
-                if (info.Handle == (UInt16) GetBleBootloaderCharHandler())
+                if (info.Handle == GetBleBootloaderCharHandler())
                 {
                     try
                     {
@@ -1924,7 +1923,7 @@ namespace CT868BLEManagementTool
                 }
             }
             packetInfo.Checksum = (UInt16)((byteArray[i++]) + (byteArray[i++] * 0x100));
-            packetInfo.EndOfPacket = (byte)byteArray[i];
+            packetInfo.EndOfPacket = byteArray[i];
 
             return packetInfo;
         }
@@ -2269,13 +2268,13 @@ namespace CT868BLEManagementTool
                 // device reset, and the reconnect below finds the bootloader.
                 WriteCharacteristic(CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), GetBleBootloaderModeDataIndex()].CHAR,
                                                           CyEnumDefenitions.CTBEACON_DATA_ARRAY[GetBleHandlerTableIndex(), GetBleBootloaderModeDataIndex()].FORMAT,
-                                                          "2", null);
+                                                          CyEnumDefenitions.BLE_BOOTMODE_FIRMWARE, null);
             }
             else if (peerConnectionInfo.GenericInfo.ModelNumber != DEVICE_NAME_CTDOS)
             {
                 WriteCharacteristic(CyEnumDefenitions.CT868BLE_DATA_ARRAY[GetBleHandlerTableIndex(), GetBleBootloaderModeDataIndex()].CHAR,
                                                           CyEnumDefenitions.CT868BLE_DATA_ARRAY[GetBleHandlerTableIndex(), GetBleBootloaderModeDataIndex()].FORMAT,
-                                                          "2", null);
+                                                          CyEnumDefenitions.BLE_BOOTMODE_FIRMWARE, null);
             }
             if (result.IsOK)
             {

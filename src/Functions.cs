@@ -261,7 +261,7 @@ namespace CT868BLEManagementTool
                 
                 // Message types 5 (Rfid) and 10 (Bevestiging) carry no battery or temperature
                 // bytes.
-                if (((statusByte & 0x0F) == 0x05) || ((statusByte & 0x0F) == 0x0A))
+                if (((MESSAGE_TYPES)(statusByte & 0x0F) == MESSAGE_TYPES.MESSAGE_TYPE_LFRFID) || ((MESSAGE_TYPES)(statusByte & 0x0F) == MESSAGE_TYPES.MESSAGE_TYPE_CONFIRM))
                 {
                     appleMessageInfoResult.DeviceBatteryVoltage = "n.a.";
                     appleMessageInfoResult.DeviceTemperature = "n.a.";
@@ -308,7 +308,7 @@ namespace CT868BLEManagementTool
                 valsavanMessageInfoResult.MessageStatus.Flag2 = (statusByte & 0x10) > 0;
                 valsavanMessageInfoResult.MessageStatus.MessageType = GetMessageType((MESSAGE_TYPES)(statusByte & 0x0F));
 
-                if(((statusByte & 0x0F) == 0x05) || ((statusByte & 0x0F) == 0x0A))
+                if(((MESSAGE_TYPES)(statusByte & 0x0F) == MESSAGE_TYPES.MESSAGE_TYPE_LFRFID) || ((MESSAGE_TYPES)(statusByte & 0x0F) == MESSAGE_TYPES.MESSAGE_TYPE_CONFIRM))
                 {
                     valsavanMessageInfoResult.DeviceBatteryVoltage = "n.a.";
                     valsavanMessageInfoResult.DeviceTemperature = "n.a.";

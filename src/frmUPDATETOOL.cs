@@ -481,7 +481,7 @@ namespace CT868BLEManagementTool
                           // Put device intro transport state? (That is, switch it completely off and stop all beacon functions
                           if (checkBox_PutDeviceIntoTransportState.Checked)
                           {
-                            if (BleDongle.WriteCharacteristic(CyEnumDefenitions.CT868BLE_DATA_ARRAY[BleDongle.GetBleHandlerTableIndex(), (int)BleDongle.GetBleBootloaderModeDataIndex()].CHAR, CyEnumDefenitions.CT868BLE_DATA_ARRAY[BleDongle.GetBleHandlerTableIndex(), (int)BleDongle.GetBleBootloaderModeDataIndex()].FORMAT, "1", null).IsNotOK)
+                            if (BleDongle.WriteCharacteristic(CyEnumDefenitions.CT868BLE_DATA_ARRAY[BleDongle.GetBleHandlerTableIndex(), BleDongle.GetBleBootloaderModeDataIndex()].CHAR, CyEnumDefenitions.CT868BLE_DATA_ARRAY[BleDongle.GetBleHandlerTableIndex(), BleDongle.GetBleBootloaderModeDataIndex()].FORMAT, CyEnumDefenitions.BLE_BOOTMODE_TRANSPORT, null).IsNotOK)
                             {
                               MessageBox.Show("Something went wrong while putting device into transport state!\r\n\r\nPlease retry...", "Error...", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             }
