@@ -1542,7 +1542,7 @@ namespace CT868BLEManagementTool
                                                           ref value, ref byteArray);
                     // Compares against the shared OK instance by reference, so only results that
                     // are exactly that instance count as success.
-                    if ((result1 == CyApiErr.Ok) && (result2 == CyApiErr.Ok))
+                    if ((result1 == CyApiErr.OK) && (result2 == CyApiErr.OK))
                     {
                         peerCustomInfo.Add(new PeerCustomInfo()
                         {

@@ -191,7 +191,7 @@ namespace CT868BLEManagementTool
             break;
           case PROCESS_STATES.SCAN:
             // Start scanning
-            if (BleDongle.StartScan(CyScanType.BLE_SCAN_TYPE_ACTIVE).IsOK)
+            if (BleDongle.StartScan(CyScanType.ACTIVE).IsOK)
             {
               // OK
             }
@@ -440,13 +440,13 @@ namespace CT868BLEManagementTool
                                 break;
                               }
 
-                              UInt16 testHandler = r.Handle;
+                              UInt16 handle = r.Handle;
 
-                              if (testHandler != 0)
+                              if (handle != 0)
                               {
-                                if (BleDongle.WriteCharacteristic(testHandler, (CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES)r.Format, r.Value, null).IsOK)
+                                if (BleDongle.WriteCharacteristic(handle, (CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES)r.Format, r.Value, null).IsOK)
                                 {
-                                  if (BleDongle.ReadCharacteristic(testHandler, (CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES)r.Format, ref value, ref outData).IsOK)
+                                  if (BleDongle.ReadCharacteristic(handle, (CyEnumDefenitions.BLE_CHAR_PRESENTATION_FORMAT_DESCRIPTOR_VALUES)r.Format, ref value, ref outData).IsOK)
                                   {
                                     // Check if written value is correct
                                     if (r.Value != value)
@@ -600,8 +600,8 @@ namespace CT868BLEManagementTool
             {
               CyApiErr cyApiErr = CyApiErr.OK;
 
-              string s1 = label_Info.Text;
-              label_Info.Text = s1 + "(" + strComPort + ")";
+              string labelText = label_Info.Text;
+              label_Info.Text = labelText + "(" + strComPort + ")";
               this.Refresh();
               cyApiErr = BleDongle.ConnectToDongle(strComPort, CyDongleInfo.CySmartDongleType.CY_PSOC4_BLE_ALPHA);
               if (cyApiErr.IsNotOK)
@@ -622,7 +622,7 @@ namespace CT868BLEManagementTool
               }
               else
               {
-                label_Info.Text = s1;
+                label_Info.Text = labelText;
                 this.Refresh();
               }
             }//close if(check 2 byte response)
@@ -638,7 +638,7 @@ namespace CT868BLEManagementTool
 
       try
       {
-        if (item.AdvertisementType != CyBleAdvEventType.BLE_SCAN_RSP)
+        if (item.AdvertisementType != CyBleAdvEventType.CY_BLE_ADV_SCAN_RSP)
         {
           if (item.AdvertisementData.Items.Count > 0)
           {
@@ -741,13 +741,13 @@ namespace CT868BLEManagementTool
           {
             try
             {
-              string temp123 = "";
+              string manufacturerDataString = "";
               for (int i = 8; i < 18; i++)
               {
-                if (temp123.Length > 0) temp123 = temp123 + " ";
-                temp123 = temp123 + item.AdvertisementData.RawData[i].ToString("X2");
+                if (manufacturerDataString.Length > 0) manufacturerDataString = manufacturerDataString + " ";
+                manufacturerDataString = manufacturerDataString + item.AdvertisementData.RawData[i].ToString("X2");
               }
-              m_ManufacturerDataString = temp123;
+              m_ManufacturerDataString = manufacturerDataString;
 
               m_ManufacturerDataBytes = new List<byte>(item.AdvertisementData.RawData);
               m_ManufacturerDataBytes.RemoveRange(0, 8);
@@ -835,10 +835,10 @@ namespace CT868BLEManagementTool
             }
 
             // Add item
-            DeviceDelay item1 = new DeviceDelay();
-            item1.DelayTime = CATCH_DELAY / timer1.Interval;
-            item1.DeviceAddress = item.PeerDeviceAddress.Address;
-            m_DeviceDelayList.Add(item1);
+            DeviceDelay deviceDelay = new DeviceDelay();
+            deviceDelay.DelayTime = CATCH_DELAY / timer1.Interval;
+            deviceDelay.DeviceAddress = item.PeerDeviceAddress.Address;
+            m_DeviceDelayList.Add(deviceDelay);
           }
         }
         return Found;

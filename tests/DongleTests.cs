@@ -37,7 +37,7 @@ namespace CT868BLEManagementTool.Tests
         {
             BleDongle.scanResults.Clear();
 
-            Assert.True(BleDongle.StartScan(CyScanType.BLE_SCAN_TYPE_ACTIVE).IsOK);
+            Assert.True(BleDongle.StartScan(CyScanType.ACTIVE).IsOK);
             Thread.Sleep(600);
             Assert.True(BleDongle.StopScan().IsOK);
 

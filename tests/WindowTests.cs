@@ -51,7 +51,7 @@ namespace CT868BLEManagementTool.Tests
         private void HandleOneAdvertisementOf(ulong address)
         {
             BleDongle.scanResults.Clear();
-            Assert.True(BleDongle.StartScan(CyScanType.BLE_SCAN_TYPE_ACTIVE).IsOK);
+            Assert.True(BleDongle.StartScan(CyScanType.ACTIVE).IsOK);
             Thread.Sleep(600);
             Assert.True(BleDongle.StopScan().IsOK);
             CyScanRecord advertisement = BleDongle.scanResults.First(r => r.PeerDeviceAddress.Address == address);

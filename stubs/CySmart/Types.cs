@@ -6,11 +6,10 @@ using System.Linq;
 
 namespace CySmart.Common.Base
 {
-    /// <summary>Result of an API call. The success result is one shared instance, also named Ok.</summary>
+    /// <summary>Result of an API call. The success result is one shared instance.</summary>
     public class CyApiErr
     {
         public static readonly CyApiErr OK = new CyApiErr();
-        public static readonly CyApiErr Ok = OK;
 
         private readonly bool m_IsError;
 
@@ -35,11 +34,10 @@ namespace CySmart.DongleCommunicator.API
 {
     public enum CyStatus : uint { CY_OK = 0 }
     public enum CyScanStatus { CY_SCAN_ON_GOING, CY_SCAN_STOP }
-    public enum CyScanType { ACTIVE, PASSIVE, BLE_SCAN_TYPE_ACTIVE = ACTIVE }
+    public enum CyScanType { ACTIVE, PASSIVE }
     public enum CyBleAdvEventType
     {
-        CY_BLE_ADV_IND, CY_BLE_ADV_DIRECT_IND, CY_BLE_ADV_SCAN_IND, CY_BLE_ADV_NONCONN_IND, CY_BLE_ADV_SCAN_RSP,
-        BLE_SCAN_RSP = CY_BLE_ADV_SCAN_RSP
+        CY_BLE_ADV_IND, CY_BLE_ADV_DIRECT_IND, CY_BLE_ADV_SCAN_IND, CY_BLE_ADV_NONCONN_IND, CY_BLE_ADV_SCAN_RSP
     }
     public enum CyInitiatorAddrType { DEVICE_PUBLIC }
     public enum CyBleBdAddressType { DEVICE_PUBLIC }
